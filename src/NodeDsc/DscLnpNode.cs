@@ -83,7 +83,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             {
 
                 var getCmd = Instrument.SendCommand(new DSCCmdLNPGetAutoFillCommand());
-                if(getCmd.Result==InstrumentCommandResult.Completed)
+                if(getCmd.Result==InstrumentCommandResult.Success)
                 {
                     var resp = getCmd.Response as DSCCmdLNPGetAutoFillResponse;
                     this.AutoFillTriggerPercent = resp.Percentage;
@@ -91,7 +91,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                 }
 
                 getCmd = Instrument.SendCommand(new DSCCmdLNPGetPreventRunBelowPercentage());
-                if (getCmd.Result == InstrumentCommandResult.Completed)
+                if (getCmd.Result == InstrumentCommandResult.Success)
                 {
                     var resp = getCmd.Response as DSCCmdLNPGetPreventRunBelowPercentageResponse;
                     this._preventBelow5 = resp.PreventRunBelow5Percent;
@@ -190,7 +190,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                 var cmd = new DSCCmdLNPSetPreventRunBelowPercentage() { PreventRunBelow5Percent = value };
                 var result = Instrument.SendCommand(cmd);
-                if (result.Result != InstrumentCommandResult.Completed)
+                if (result.Result != InstrumentCommandResult.Success)
                 {
 
                     this.Instrument.Log.Debug("Failed to set Prevent Run if lnp below 5% to " + value + ".  Result = " +
@@ -213,7 +213,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         public void SetTankLevelAsEmpty()
         {
             var result = Instrument.SendCommand(new MercuryGenericAction(0x101A005, "GenericAction"), null);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Set the Tank Level as Empty. Result: " + result.Result);
             }
@@ -222,7 +222,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         public void SetTankLevelAsFull()
         {
             var result = Instrument.SendCommand(new MercuryGenericAction(0x101A006, "GenericAction"), null);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Set the Tank Level as Full. Result: " + result.Result);
             }
@@ -231,7 +231,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         public void SetTankEmptyToDefault()
         {
             var result = Instrument.SendCommand(new MercuryGenericAction(0x101A007, "GenericAction"), null);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Restore the Tank Level Empty Default. Result: " + result.Result);
             }
@@ -240,7 +240,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         public void SetTankFullToDefault()
         {
             var result = Instrument.SendCommand(new MercuryGenericAction(0x101A008, "GenericAction"), null);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Restore the Tank Level Full Default. Result: " + result.Result);
             }
@@ -251,7 +251,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
             var cmd = new DSCLNPFillControlCommand() { Filling = fill };
             var result = Instrument.SendCommand(cmd);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
 
                 this.Instrument.Log.Debug("Failed to set Fill Pump command to " + fill + ".  Result = " + result.Result);
@@ -262,7 +262,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         {
             var cmd = new DSCLNPSetPumpControlCommand() { PumpOn = on };
             var result = Instrument.SendCommand(cmd);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
 
                 this.Instrument.Log.Debug("Failed to set LN2P Pump " + on + ".  Result = " + result.Result);
@@ -273,7 +273,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         {
             var cmd = new DSCCmdLNPSetAutoFillCommand() { AutoFill = on ,Percentage=percentTrigger };
             var result = Instrument.SendCommand(cmd);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to set AutoFill on instrument.  Result = " + result.Result);
             }
@@ -282,7 +282,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         public void InitiateFullCalibration()
         {
             var result = Instrument.SendCommand(new MercuryGenericAction(0x101A009, "GenericAction"), null);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Perform full calibration routine. Result: " + result.Result);
             }
@@ -293,7 +293,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
             var cmd = new DSCLNPSetFullCountsCommand() { Counts = counts };
             var result = Instrument.SendCommand(cmd);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Perform Set full Counts calibration. Result: " + result.Result);
             }
@@ -304,7 +304,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
             var cmd = new DSCLNPSetEmptyCountsCommand() { Counts = counts };
             var result = Instrument.SendCommand(cmd);
-            if (result.Result != InstrumentCommandResult.Completed)
+            if (result.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed to Perform Set Empty Counts calibration. Result: " + result.Result);
             }

@@ -49,7 +49,7 @@ namespace CalroVex.InstrumentMercuryDSC
         {
             get
             {
-                IDscLnpNode ret = (IDscLnpNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.LNP_DSC);
+                IDscLnpNode ret = (IDscLnpNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.LN2P);
                 if (ret == null)
                 {
                     throw new NotSupportedException("LNP NOT AVAILBLE IN THIS INSTRUMENT!");
@@ -65,7 +65,7 @@ namespace CalroVex.InstrumentMercuryDSC
         {
             get
             {
-                var ret = (DSCFEPNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.FEP_DSC);
+                var ret = (DSCFEPNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.FEP);
 
                 if (ret == null)
                 {
@@ -82,7 +82,7 @@ namespace CalroVex.InstrumentMercuryDSC
         {
             get
             {
-                IDscPcaNode ret = (IDscPcaNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.PCA_DSC);
+                IDscPcaNode ret = (IDscPcaNode)Nodes.ToList().Find(n => n.Role == MercuryNodeRole.PCA);
                 if (ret == null)
                 {
                     throw new NotSupportedException("PCA NOT AVAILBLE IN THIS INSTRUMENT!");

@@ -16,7 +16,6 @@ using CalroVex.InstrumentSupport;
 using CalroVex.MercuryDeviceSupport;
 using CalroVex.MercuryDeviceSupport.Commands;
 using CalroVex.ThermalResources.Properties;
-using CalroVex.CommonComponents.General.Security;
 
 namespace CalroVex.InstrumentMercuryDsc.Nodes
 {

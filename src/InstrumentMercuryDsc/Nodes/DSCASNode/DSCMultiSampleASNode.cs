@@ -163,7 +163,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                                     PanType = MercuryPanTypesEnum.None
                                 });
 
-                        if (cmdRes.Result == InstrumentCommandResult.Ok)
+                        if (cmdRes.Result == InstrumentCommandResult.Success)
                         {
                             this.LidStatus = MercuryMoveLidState.Close;
                         }
@@ -178,7 +178,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                             this.Instrument.Log.Debug("Cannot send close lid command due to auto sampler failing to complete the load sample pan command. Result: " + cmdRes.Result.ToString());
                         }
 
-                        return cmdRes.Result == InstrumentCommandResult.Ok;
+                        return cmdRes.Result == InstrumentCommandResult.Success;
                     },
                 onCompletion);
         }
@@ -214,7 +214,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                                     PanType = MercuryPanTypesEnum.None
                                 });
 
-                        if (cmdRes.Result == InstrumentCommandResult.Ok)
+                        if (cmdRes.Result == InstrumentCommandResult.Success)
                         {
                             if (closeLid)
                             {
@@ -238,7 +238,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                             this.Instrument.Log.Debug("Cannot send close lid command due to auto sampler failing to complete the load sample pan command. Result: " + cmdRes.Result.ToString());
                         }
 
-                        return cmdRes.Result == InstrumentCommandResult.Ok;
+                        return cmdRes.Result == InstrumentCommandResult.Success;
                     },
                 onCompletion);
         }
@@ -266,7 +266,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                                     PanType = MercuryPanTypesEnum.None
                                 });
 
-                        if (cmdRes.Result == InstrumentCommandResult.Ok)
+                        if (cmdRes.Result == InstrumentCommandResult.Success)
                         {
                             if (closeLidAtEnd)
                             {
@@ -291,7 +291,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                             }
                         }
 
-                        return cmdRes.Result == InstrumentCommandResult.Ok;
+                        return cmdRes.Result == InstrumentCommandResult.Success;
                     },
                 onCompletion);
         }
@@ -329,7 +329,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                                     PanType = MercuryPanTypesEnum.None
                                 });
 
-                        if (cmdRes.Result == InstrumentCommandResult.Ok)
+                        if (cmdRes.Result == InstrumentCommandResult.Success)
                         {
                             if (closeLid)
                             {
@@ -351,7 +351,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                             this.Instrument.Log.Debug("Cannot send close lid command due to auto sampler failing to complete the load sample pan command. Result: " + cmdRes.Result.ToString());
                         }
 
-                        return cmdRes.Result == InstrumentCommandResult.Ok;
+                        return cmdRes.Result == InstrumentCommandResult.Success;
                     },
                 onCompletion);
         }

@@ -26,7 +26,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         private bool _useThirdParty;
 
         public DscPCANode(IMercuryInstrument instrument)
-            : base(instrument, MercuryNodeRole.Pca)
+            : base(instrument, MercuryNodeRole.PCA)
         {
             // hardware version id instance
             this._versionId = 0x0100C003;
@@ -131,7 +131,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                         // Read the enabled state
                         var res = this.Instrument.SendCommand(new DSCCmdPCAGetEnabledAction());
                        
-                        if (res.Result == InstrumentCommandResult.Ok)
+                        if (res.Result == InstrumentCommandResult.Success)
                         {
                             var f = res.Response as DSCCmdPCAGetEnabledResponse;
                             if (f != null)
@@ -145,7 +145,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         res = this.Instrument.SendCommand(new DSCCmdPCAGetToggleShutterAction());
 
-                        if (res.Result == InstrumentCommandResult.Ok)
+                        if (res.Result == InstrumentCommandResult.Success)
                         {
                             var f = res.Response as DSCCmdPCAGetToggleShutterResponse;
                             if (f != null)
@@ -156,7 +156,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         res = this.Instrument.SendCommand(new DSCCmdPCAGetUseThirdPartyAction());
 
-                        if (res.Result == InstrumentCommandResult.Ok)
+                        if (res.Result == InstrumentCommandResult.Success)
                         {
                             var f = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
                             if (f != null)
@@ -182,7 +182,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             var cmd = new DSCCmdPCASetToggleShutterAction { ShutterOpen = !this.IsShutterOpen };
             var res = this.Instrument.SendCommand(cmd);
 
-            if (res.Result != InstrumentCommandResult.Ok)
+            if (res.Result != InstrumentCommandResult.Success)
             {
                 this.Instrument.Log.Debug("Failed toggling the shutter: " + res.Result.ToString());
             }
@@ -206,7 +206,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                 var cmd = new DSCCmdPCASetEnabledAction { IsEnabled = value };
                 var res = this.Instrument.SendCommand(cmd);
 
-                if (res.Result != InstrumentCommandResult.Ok)
+                if (res.Result != InstrumentCommandResult.Success)
                 {
                     this.Instrument.Log.Debug("Failed to set PCA Enabled to " + value.ToString() + ": " + res.Result.ToString());
                 }
@@ -415,7 +415,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         {
             // Read the enabled state
             var res = this.Instrument.SendCommand(new DSCCmdPCAGetEnabledAction());
-            if (res.Result == InstrumentCommandResult.Ok)
+            if (res.Result == InstrumentCommandResult.Success)
             {
                 var f = res.Response as DSCCmdPCAGetEnabledResponse;
                 if (f != null)
@@ -431,7 +431,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
             res = this.Instrument.SendCommand(new DSCCmdPCAGetUseThirdPartyAction());
 
-            if (res.Result == InstrumentCommandResult.Ok)
+            if (res.Result == InstrumentCommandResult.Success)
             {
                 var f = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
                 if (f != null)
@@ -462,7 +462,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                 var cmd = new DSCCmdPCASetUseThirdPartyAction { UseThirdParty = value };
                 var res = this.Instrument.SendCommand(cmd);
 
-                if (res.Result != InstrumentCommandResult.Ok)
+                if (res.Result != InstrumentCommandResult.Success)
                 {
                     this.Instrument.Log.Debug("Failed to set PCA UseThirdPartyPCA to " + value.ToString() + ": " + res.Result.ToString());
                 }

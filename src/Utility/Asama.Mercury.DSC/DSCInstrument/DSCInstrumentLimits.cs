@@ -6,6 +6,7 @@ using CalroVex.InstrumentSupport;
 using CalroVex.InstrumentMercury;
 using CalroVex.InstrumentMercuryTypesDsc;
 using CalroVex.InstrumentMercuryDsc.Nodes;
+using Actions = CalroVex.InstrumentMercuryTypesDsc.Actions;
 
 namespace CalroVex.InstrumentMercuryDSC
 {
@@ -90,7 +91,7 @@ namespace CalroVex.InstrumentMercuryDSC
             //BASED ON CELL TYPE
             switch (fep.CellType)
             {
-                case Actions.Commands.FEP.CellTypes.DSC:
+                case Actions.Commands.FEP.CellTypes.DscStandard:
                     temp_min = Math.Max(temp_min, -180);
                     temp_max = Math.Min(temp_max, 725);
                     break;
@@ -98,7 +99,7 @@ namespace CalroVex.InstrumentMercuryDSC
                     temp_min = Math.Max(temp_min, -180);
                     temp_max = Math.Min(temp_max, 725);
                     break;
-                case Actions.Commands.FEP.CellTypes.DSCPressure:
+                case Actions.Commands.FEP.CellTypes.DscPressure:
                     temp_min = Math.Max(temp_min, -180);
                     switch (cortex.SelectedPressureCellGasType)
                     {
@@ -161,7 +162,7 @@ namespace CalroVex.InstrumentMercuryDSC
             var PCA = ((DSCInstrument)_instrument).Nodes.ToList().Find(x => x.Role == MercuryNodeRole.PCA) as DscPCANode;
 
             //BASED ON COOLER
-            if (fep.CellType != Actions.Commands.FEP.CellTypes.DSCPressure)
+            if (fep.CellType != Actions.Commands.FEP.CellTypes.DscPressure)
             {
                 switch (fep.CoolerType)
                 {
@@ -187,13 +188,13 @@ namespace CalroVex.InstrumentMercuryDSC
             //BASED ON CELL TYPE
             switch (fep.CellType)
             {
-                case Actions.Commands.FEP.CellTypes.DSC:
+                case Actions.Commands.FEP.CellTypes.DscStandard:
                     temp_max = Math.Min(temp_max, 725);
                     break;
                 case Actions.Commands.FEP.CellTypes.Unknown:
                     temp_max = Math.Min(temp_max, 725);
                     break;
-                case Actions.Commands.FEP.CellTypes.DSCPressure:
+                case Actions.Commands.FEP.CellTypes.DscPressure:
                     float pressureMax = 725;
                     temp_max = Math.Min(temp_max, pressureMax);
                     break;

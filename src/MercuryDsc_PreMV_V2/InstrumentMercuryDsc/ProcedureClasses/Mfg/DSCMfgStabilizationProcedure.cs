@@ -15,7 +15,7 @@ namespace CalroVex.InstrumentMercuryDsc.ProcedureClasses.Mfg
                 base(isMultiSample)
         {
             Add(new MercuryEquilibrateSegment() { EquilibrateTemperature = equilTemp });
-            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.On });
+            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.ON });
             Add(new MercuryIsothermalSegment() { IsothermTime = isoTime });
             Add(new MercuryRampSegment() { DegreesPerMinute = rampRate, FinalTemperature = finalTemp });
             Add(new MercuryIsothermalSegment() { IsothermTime = isoTime });

@@ -19,11 +19,11 @@ namespace CalroVex.InstrumentMercuryDsc.ProcedureClasses.Standard
                 base(isMultiSample)
         {
             Add(new MercuryEquilibrateSegment() { EquilibrateTemperature = equilTemp });
-            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.On });
+            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.ON });
             Add(new MercuryIsothermalSegment() { IsothermTime = isoTime });
             Add(new MercuryRampSegment() { DegreesPerMinute = rampRate, FinalTemperature = finalTemp });
             Add(new MercuryIsothermalSegment() { IsothermTime = isoTime });
-            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.Off });
+            Add(new MercuryDataOnOffSegment() { OnOff = OnOffEnum.OFF });
             Add(new MercuryRepeatSegment() { RepeatIndex = 0, Count = 5 });
         }
         #endregion construction

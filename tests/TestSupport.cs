@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using CalroVex.InstrumentMercuryDSC;
+using CalroVex.InstrumentSupportComms;
+using Xunit;
+
+namespace CalroVex.InstrumentMercuryDsc.Tests
+{
+    /// <summary>Connects instruments to the device stand-in and waits for what they do in the background.</summary>
+    internal static class TestSupport
+    {
+        /// <summary>Waits until the condition holds; fails after five seconds.</summary>
+        public static void Eventually(Func<bool> condition, string what = "condition")
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.ElapsedMilliseconds < 5000, "timed out waiting for " + what);
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Connects the instrument and waits until its online nodes have read their values.</summary>
+        public static T Connected<T>(T instrument) where T : DSCInstrument
+        {
+            var device = (DscDeviceStandIn)instrument.Comms;
+            instrument.Connect();
+            Eventually(() => instrument.Nodes.All(n => !n.IsOnline || n.IsInitialized), "node init");
+            // the FEP reads its values in the background after its Init; its last read is the cell info
+            if (instrument.FEP.IsOnline)
+            {
+                Eventually(() => device.Received.Any(c => c.Key == "DSCCmdGetFEPCellInfoCommand"), "FEP init");
+            }
+
+            Thread.Sleep(50);
+            return instrument;
+        }
+
+        public static int Count(DscDeviceStandIn device, string key)
+        {
+            return device.Received.Count(c => c.Key == key);
+        }
+    }
+}
