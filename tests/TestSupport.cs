@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using CalroVex.InstrumentMercuryDSC;
+using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.InstrumentSupportComms;
 using Xunit;
 
@@ -11,6 +12,12 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
     /// <summary>Connects instruments to the device stand-in and waits for what they do in the background.</summary>
     internal static class TestSupport
     {
+        public const string Cell = "DSCCmdGetFEPCellInfoCommand";
+        public const string Cooler = "DSCCmdGetFEPCoolerTypeCommand";
+        public const string Gas = "DSCCmdGetPressureGasTypeCommand";
+        public const string HeatFlow = "DSCCmdGetHeatFlowTypeCommand";
+        public const string PcaEnabled = "DSCCmdPCAGetEnabledAction";
+
         /// <summary>Waits until the condition holds; fails after five seconds.</summary>
         public static void Eventually(Func<bool> condition, string what = "condition")
         {
@@ -36,6 +43,31 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
 
             Thread.Sleep(50);
             return instrument;
+        }
+
+        /// <summary>A device stand-in answering the given (get key, property, value) triples.</summary>
+        public static DscDeviceStandIn Device(params object[] answers)
+        {
+            var device = new DscDeviceStandIn();
+            for (var i = 0; i < answers.Length; i += 3)
+            {
+                device.Answer((string)answers[i], (string)answers[i + 1], answers[i + 2]);
+            }
+
+            return device;
+        }
+
+        /// <summary>A connected instrument on a device answering the triples, its autosampler tray in place.</summary>
+        public static DSCInstrument Connect(params object[] answers)
+        {
+            var instrument = Connected(new DSCInstrument(Device(answers)));
+            Stand(instrument).Publish(new MercuryASStatus { TrayPresent = true });
+            return instrument;
+        }
+
+        public static DscDeviceStandIn Stand(DSCInstrument instrument)
+        {
+            return (DscDeviceStandIn)instrument.Comms;
         }
 
         public static int Count(DscDeviceStandIn device, string key)
