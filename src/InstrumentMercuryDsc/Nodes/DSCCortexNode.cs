@@ -99,6 +99,8 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             Instrument.CommandDefinitions.Add(new CommandDefinition(InstrumentCommandType.Information, "DSCCmdGetModifyMultiSampleProcedureCommand",
                 new MercuryGenericGet(16777238u, "DSCCmdGetModifyMultiSampleProcedureCommand"),
                 new DSCCmdModifyProcedureCommand(true)) { ResponseTimeout = 10000 });
+            Instrument.CommandDefinitions.Add(new CommandDefinition(InstrumentCommandType.Information, "DSCCmdGetMultiSampleProcedureAction",
+                new MercuryGenericGet(16777237u, "DSCCmdGetMultiSampleProcedureAction"), new DSCCmdGetProcedureAction(true)) { ResponseTimeout = 10000 });
 
             Instrument.AddCommandDefinition(new DSCCmdSetTurnCoolerOffIfEndInError());
             Instrument.AddCommandDefinition(new DSCCmdGetTurnCoolerOffIfEndInError(), new DSCCmdGetTurnCoolerOffIfEndInErrorResponse());
