@@ -957,7 +957,7 @@ namespace CalroVex.InstrumentMercuryDSC
                                           new MercuryGDMNode(this),
                                           new DSCFEPNode(this),
                                           new MercuryFCMNode(this),
-                                          new DSCASNode(this),
+                                          IsMultiSample ? new DSCMultiSampleASNode(this) : new DSCASNode(this),
                                           new DscLnpNode(this),
                                           new DscPCANode(this)
                                       };
