@@ -220,7 +220,6 @@ namespace CalroVex.InstrumentMercury
             {
                 command.Result = InstrumentCommandResult.NotDefined;
                 Log.Debug("No command definition for " + command.CommandKey);
-                command.Complete();
                 return;
             }
 
@@ -252,8 +251,6 @@ namespace CalroVex.InstrumentMercury
             {
                 Log.Debug(command.CommandKey + " failed: " + command.Result + " error " + command.ErrorCode);
             }
-
-            command.Complete();
         }
 
         private IMercuryNode NodeOf(MercuryNodeRole role)

@@ -183,15 +183,11 @@ namespace CalroVex.InstrumentSupport
 
         bool IsInitialized { get; }
 
-        bool Optional { get; }
-
         bool RequiredForExperiment { get; }
 
         bool IsReadyForExperiment { get; }
 
         void SetOptional(bool optional);
-
-        void Init();
 
         void StatusReceived(IMercuryStatus status);
     }
@@ -230,8 +226,6 @@ namespace CalroVex.InstrumentSupport
 
     public interface IMercuryInstrument
     {
-        IEnumerable<IMercuryNode> Nodes { get; }
-
         IMercuryCortex Cortex { get; }
 
         IMercuryFEP FEP { get; }

@@ -1,6 +1,5 @@
 // Stand-in for the maker's CalroVex.MercuryDeviceSupport assembly (not available here):
 // command and status definitions, the result of a command, generic actions and gets.
-using System.Threading;
 using CalroVex.InstrumentSupport;
 
 namespace CalroVex.MercuryDeviceSupport
@@ -36,8 +35,6 @@ namespace CalroVex.MercuryDeviceSupport
     /// <summary>A command sent to the instrument, with its outcome once answered.</summary>
     public class InstrumentCommand
     {
-        private readonly ManualResetEventSlim _done = new ManualResetEventSlim();
-
         public InstrumentCommand(IInstrumentItem request, string commandKey)
         {
             Request = request;
@@ -53,17 +50,6 @@ namespace CalroVex.MercuryDeviceSupport
         public int ErrorCode { get; internal set; }
 
         public InstrumentItemBase Response { get; internal set; }
-
-        /// <summary>Waits until the instrument has answered.</summary>
-        public bool Wait(int milliseconds)
-        {
-            return _done.Wait(milliseconds);
-        }
-
-        internal void Complete()
-        {
-            _done.Set();
-        }
     }
 
     /// <summary>How a command is sent and what answers it.</summary>
