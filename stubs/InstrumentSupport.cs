@@ -232,8 +232,6 @@ namespace CalroVex.InstrumentSupport
 
         IMercuryNode GDM { get; }
 
-        IMercuryAutoSampler AutoSampler { get; }
-
         InstrumentLog Log { get; }
 
         List<CommandDefinition> CommandDefinitions { get; }

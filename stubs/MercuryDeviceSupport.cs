@@ -37,11 +37,8 @@ namespace CalroVex.MercuryDeviceSupport
     {
         public InstrumentCommand(IInstrumentItem request, string commandKey)
         {
-            Request = request;
             CommandKey = commandKey;
         }
-
-        public IInstrumentItem Request { get; private set; }
 
         public string CommandKey { get; private set; }
 

@@ -26,6 +26,18 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             return (DSCCortexNode)instrument.DscCortex;
         }
 
+        /// <summary>Changes every Cortex setting that is sent in the background.</summary>
+        private static void ChangeAsyncSettings(DSCCortexNode cortex)
+        {
+            cortex.SecondaryPurgeWhenLidOpen = MercurySecondaryPurgeWhenLidOpenEnum.On;
+            cortex.LeaveCoolerOnBetweenRuns = MercuryLeaveCoolerOnBetweenRunsEnum.On;
+            cortex.TurnOffCoolerOnExperimentEndInError = true;
+            cortex.T1CorrectionMode = T1CorrectionModeEnum.Standard;
+            cortex.WaitForCoolerReadiness = true;
+            cortex.SelectedPressureCellGasType = DscPressureGasTypesEnum.Nitrogen;
+            cortex.CameraEnabled = true;
+        }
+
         [Fact]
         public void CortexSettingsAreSentAndReadBackByANewInit()
         {
@@ -35,13 +47,7 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
 
             cortex.LidType = MercuryLidTypeEnum.GlassLid;
             cortex.ExothermDirection = MercuryExothermDirectionEnum.ExoUp;
-            cortex.SecondaryPurgeWhenLidOpen = MercurySecondaryPurgeWhenLidOpenEnum.On;
-            cortex.LeaveCoolerOnBetweenRuns = MercuryLeaveCoolerOnBetweenRunsEnum.On;
-            cortex.TurnOffCoolerOnExperimentEndInError = true;
-            cortex.T1CorrectionMode = T1CorrectionModeEnum.Standard;
-            cortex.WaitForCoolerReadiness = true;
-            cortex.SelectedPressureCellGasType = DscPressureGasTypesEnum.Nitrogen;
-            cortex.CameraEnabled = true;
+            ChangeAsyncSettings(cortex);
 
             Assert.Equal(MercuryLidTypeEnum.GlassLid, cortex.LidType);
             Assert.Equal(MercuryExothermDirectionEnum.ExoUp, cortex.ExothermDirection);
@@ -94,13 +100,7 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             var raised = new List<string>();
             cortex.PropertyChanged += (sender, e) => { lock (raised) { raised.Add(e.PropertyName); } };
 
-            cortex.SecondaryPurgeWhenLidOpen = MercurySecondaryPurgeWhenLidOpenEnum.On;
-            cortex.LeaveCoolerOnBetweenRuns = MercuryLeaveCoolerOnBetweenRunsEnum.On;
-            cortex.TurnOffCoolerOnExperimentEndInError = true;
-            cortex.T1CorrectionMode = T1CorrectionModeEnum.Standard;
-            cortex.WaitForCoolerReadiness = true;
-            cortex.SelectedPressureCellGasType = DscPressureGasTypesEnum.Nitrogen;
-            cortex.CameraEnabled = true;
+            ChangeAsyncSettings(cortex);
 
             Eventually(() => { lock (raised) { return raised.Count == 14; } }, "changes and reverts");
             Assert.Equal(MercurySecondaryPurgeWhenLidOpenEnum.Off, cortex.SecondaryPurgeWhenLidOpen);

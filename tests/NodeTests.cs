@@ -124,13 +124,8 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             Assert.True(lnp.PumpFilling);
         }
 
-        [Fact]
-        public void LnpCommandsAndActionsReachTheInstrument()
+        private static void SendEveryLnpCommand(DscLnpNode lnp)
         {
-            var instrument = Connect();
-            var device = Stand(instrument);
-            var lnp = (DscLnpNode)instrument.LNP;
-
             lnp.SetAutoFill(true, 25f);
             lnp.TurnOnOffPump(true);
             lnp.SetPumpFill(true);
@@ -142,6 +137,16 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             lnp.SetTankFullToDefault();
             lnp.InitiateFullCalibration();
             lnp.PreventRunIfLessThan5Percent = true;
+        }
+
+        [Fact]
+        public void LnpCommandsAndActionsReachTheInstrument()
+        {
+            var instrument = Connect();
+            var device = Stand(instrument);
+            var lnp = (DscLnpNode)instrument.LNP;
+
+            SendEveryLnpCommand(lnp);
 
             var sent = device.Received.Skip(device.Received.Count - 11).ToList();
             Assert.Equal(25f, sent[0].Values["Percentage"]);
@@ -167,17 +172,7 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             }
 
             var lnp = (DscLnpNode)instrument.LNP;
-            lnp.SetAutoFill(true, 25f);
-            lnp.TurnOnOffPump(true);
-            lnp.SetPumpFill(true);
-            lnp.SetFullCounts(900);
-            lnp.SetEmptyCounts(100);
-            lnp.SetTankLevelAsEmpty();
-            lnp.SetTankLevelAsFull();
-            lnp.SetTankEmptyToDefault();
-            lnp.SetTankFullToDefault();
-            lnp.InitiateFullCalibration();
-            lnp.PreventRunIfLessThan5Percent = true;
+            SendEveryLnpCommand(lnp);
 
             Assert.False(lnp.PreventRunIfLessThan5Percent);
             var log = string.Join("\n", instrument.Log.Lines);
