@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CalroVex.InstrumentMercuryTypes.Actions.Commands.AutoSampler;
+using CalroVex.InstrumentMercuryTypes.Actions.Commands.CORTEX;
 using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryDeviceSupport;
@@ -142,6 +143,7 @@ namespace CalroVex.InstrumentMercury.Nodes
             _heartbeatStatusId = 0x01020002;
             LocalizedName = "Cortex";
             instrument.AddStatusDefinition(this, new MercuryProgressStatus());
+            instrument.AddCommandDefinition(new MercuryCmdSetEvent1Command());
         }
 
         public virtual MercuryInstrumentModels Model
@@ -156,7 +158,12 @@ namespace CalroVex.InstrumentMercury.Nodes
             get { return _event1On; }
             set
             {
-                if (_event1On != value)
+                var result = Instrument.SendCommand(new MercuryCmdSetEvent1Command { Event1On = value });
+                if (result.Result != InstrumentCommandResult.Success)
+                {
+                    Instrument.Log.Debug("Failed to set event 1: " + result.Result, false);
+                }
+                else if (_event1On != value)
                 {
                     _event1On = value;
                     RaisePropertyChanged();

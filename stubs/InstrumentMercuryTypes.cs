@@ -111,6 +111,14 @@ namespace CalroVex.InstrumentMercuryTypes.Actions
     }
 }
 
+namespace CalroVex.InstrumentMercuryTypes.Actions.Commands.CORTEX
+{
+    public class MercuryCmdSetEvent1Command : InstrumentItemBase
+    {
+        public bool Event1On { get; set; }
+    }
+}
+
 namespace CalroVex.InstrumentMercuryTypes.Actions.Commands.AutoSampler
 {
     public enum MercuryMoveLidState

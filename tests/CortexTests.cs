@@ -115,17 +115,24 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
         [Fact]
         public void CoolerOnGoesThroughEvent1()
         {
-            var cortex = Cortex(new DSCInstrument());
+            var instrument = Connect();
+            var device = Stand(instrument);
+            var cortex = Cortex(instrument);
             var raised = new List<string>();
             cortex.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
 
             cortex.CoolerOn = true;
             Assert.True(cortex.Event1On);
+            Assert.Equal(true, device.Received.Single(c => c.Key == "MercuryCmdSetEvent1Command").Values["Event1On"]);
             raised.Clear();
             cortex.Event1On = false;
 
             Assert.False(cortex.CoolerOn);
             Assert.Contains("CoolerOn", raised);
+
+            device.Fail("MercuryCmdSetEvent1Command", InstrumentCommandResult.Failed, 1);
+            cortex.CoolerOn = true;
+            Assert.False(cortex.CoolerOn);
         }
 
         [Fact]
