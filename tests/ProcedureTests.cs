@@ -156,6 +156,7 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             Assert.Equal(-50f, Equilibrate(verification));
             Assert.Equal(25f, Equilibrate(transcat));
             Assert.Equal(725f, FinalTemperature(transcat));
+            Assert.Equal(20f, transcat.OfType<MercuryRampSegment>().First().DegreesPerMinute);
         }
 
         [Fact]

@@ -11,9 +11,9 @@ namespace CalroVex.InstrumentMercuryDsc.ProcedureClasses.Standard
         public DSCTzeroStandardVerificationProcedure(IMercuryInstrument instrument, bool isMultiSample = false) :
             base(instrument, isMultiSample)
         {
-            float lowerTemperature = 20f;
-            float upperTemperature = -50f;
-            float rampRate = 400f;
+            float rampRate = 20f;
+            float lowerTemperature = -50f;
+            float upperTemperature = 400f;
             float isothermalTime = 10f;
             var fepSettings = (DSCFEPSettingsStatus)instrument.GetStateItem("DSCFEPSettingsStatus");
             if (fepSettings != null)
@@ -23,27 +23,27 @@ namespace CalroVex.InstrumentMercuryDsc.ProcedureClasses.Standard
                     case (DSCFEPSettingsStatus.CoolingDeviceEnum.var90Transcat):
                     case (DSCFEPSettingsStatus.CoolingDeviceEnum.var125Transcat):
                     case (DSCFEPSettingsStatus.CoolingDeviceEnum.var125HybridTranscat):
-                        lowerTemperature = 20f;
-                        upperTemperature = 25f;
-                        rampRate = 725f;
+                        rampRate = 20f;
+                        lowerTemperature = 25f;
+                        upperTemperature = 725f;
                         isothermalTime = 10f;
                         break;
                     case (DSCFEPSettingsStatus.CoolingDeviceEnum.var90Watercooled):
                     case (DSCFEPSettingsStatus.CoolingDeviceEnum.var125Watercooled):
-                        lowerTemperature = 20f;
-                        upperTemperature = -90f;
-                        rampRate = 400f;
+                        rampRate = 20f;
+                        lowerTemperature = -90f;
+                        upperTemperature = 400f;
                         isothermalTime = 10f;
                         break;
                     default:
-                        lowerTemperature = 20f;
-                        upperTemperature = -50f;
-                        rampRate = 400f;
+                        rampRate = 20f;
+                        lowerTemperature = -50f;
+                        upperTemperature = 400f;
                         isothermalTime = 10f;
                         break;
                 }
             }
-            SetupProcedure(lowerTemperature, upperTemperature, rampRate, isothermalTime);
+            SetupProcedure(rampRate, lowerTemperature, upperTemperature, isothermalTime);
 
         }
         public DSCTzeroStandardVerificationProcedure(
