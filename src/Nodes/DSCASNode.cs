@@ -197,7 +197,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                 ServiceStatus = status as DscASamplerServiceStatus;
             }
 
-            if (status is MercuryActionStatus && ((InstrumentItemBase)(status as MercuryActionStatus).Command).Id == 0x01012012)
+            if (status is MercuryActionStatus && (status as MercuryActionStatus).Command.Id == 0x01012012)
             {
                 // SetActiveCalFlash completed, refresh the user calibration points.
                 var response = Instrument.SendCommand(new MercuryAutoSamplerGetStoredCalibrations());
@@ -235,7 +235,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             {
                 if (_lidStatus != value)
                 {
-                    var temp = _lidStatus;
+                    var previous = _lidStatus;
 
                     _lidStatus = value;
                     RaisePropertyChanged(nameof(LidStatus));
@@ -248,7 +248,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         if (response.Result != InstrumentCommandResult.Success)
                         {
-                            _lidStatus = temp;
+                            _lidStatus = previous;
                             RaisePropertyChanged(nameof(LidStatus));
                         }
                     });

@@ -38,7 +38,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         /// Secondary Purge when Lid Open
         /// </summary>
         private
-        MercurySecondaryPurgeWhenLidOpenEnum _secondardPurgeWhenLidOpen = MercurySecondaryPurgeWhenLidOpenEnum.Off;
+        MercurySecondaryPurgeWhenLidOpenEnum _secondaryPurgeWhenLidOpen = MercurySecondaryPurgeWhenLidOpenEnum.Off;
 
         /// <summary>
         /// Leave Cooler on between tests
@@ -209,15 +209,15 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
         {
             get
             {
-                return _secondardPurgeWhenLidOpen;
+                return _secondaryPurgeWhenLidOpen;
             }
             set
             {
-                var previous = _secondardPurgeWhenLidOpen;
+                var previous = _secondaryPurgeWhenLidOpen;
 
-                _secondardPurgeWhenLidOpen = value;
+                _secondaryPurgeWhenLidOpen = value;
                 RaisePropertyChanged("SecondaryPurgeWhenLidOpen");
-                Instrument.Log.Info((ushort)2521, string.Format(Resources.SecondaryPurgeWhenLidOpen, value));
+                Instrument.Log.Info(2521, string.Format(Resources.SecondaryPurgeWhenLidOpen, value));
 
                 Task.Factory.StartNew(() =>
                 {
@@ -227,7 +227,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                     if (result.Result != InstrumentCommandResult.Success)
                     {
                         Instrument.Log.Debug("Failed to set the Secondary Purge when lid open to: " + value + " Result: " + result.Result);
-                        _secondardPurgeWhenLidOpen = previous;
+                        _secondaryPurgeWhenLidOpen = previous;
                         RaisePropertyChanged("SecondaryPurgeWhenLidOpen");
                     }
                 });
@@ -249,7 +249,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                 _leaveCoolerOnBetweenRuns = value;
                 RaisePropertyChanged("LeaveCoolerOnBetweenRuns");
-                Instrument.Log.Info((ushort)2523, string.Format(Resources.LeaveCoolerOnBetweenRuns, value));
+                Instrument.Log.Info(2523, string.Format(Resources.LeaveCoolerOnBetweenRuns, value));
 
                 Task.Factory.StartNew(() =>
                 {
@@ -897,9 +897,9 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                 {
                     var response = command.Response as DSCCmdGetSecondaryPurgeOnWhenLidIsOpenResponse;
 
-                    if (_secondardPurgeWhenLidOpen != response.SecondaryPurgeWhenLidOpen)
+                    if (_secondaryPurgeWhenLidOpen != response.SecondaryPurgeWhenLidOpen)
                     {
-                        _secondardPurgeWhenLidOpen = response.SecondaryPurgeWhenLidOpen;
+                        _secondaryPurgeWhenLidOpen = response.SecondaryPurgeWhenLidOpen;
                         RaisePropertyChanged("SecondaryPurgeWhenLidOpen");
                     }
                 }

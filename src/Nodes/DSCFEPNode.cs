@@ -254,7 +254,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             {
                 if (this._standbyTemperature != value)
                 {
-                    var temp = this._standbyTemperature;
+                    var previous = this._standbyTemperature;
                     this._standbyTemperature = value;
                     this.RaisePropertyChanged(nameof(this.StandbyTemperature));
                     Task.Factory.StartNew(() =>
@@ -266,7 +266,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                         var response = this.Instrument.SendCommand(command);
                         if (response.Result != InstrumentCommandResult.Success)
                         {
-                            this._standbyTemperature = temp;
+                            this._standbyTemperature = previous;
                             this.RaisePropertyChanged(nameof(this.StandbyTemperature));
                         }
                     });
@@ -297,7 +297,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                     this.RaisePropertyChanged(nameof(this.AtRequestedTemp));
                 }
 
-                this.CriticalStatus = status as DSCFEPCriticalStatus;
+                this.CriticalStatus = actual;
             }
 
             if (status is MercuryActionStatus

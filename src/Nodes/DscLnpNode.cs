@@ -61,7 +61,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             base.StatusReceived(status);
             if (status is DSCLNPStatus lnpStatus)
             {
-                Status = lnpStatus as DSCLNPStatus;
+                Status = lnpStatus;
                 TankLevel = Status.TankLevelPercent;
                 AutoFillEnabled = Status.AutoFillEnabled;
                 AutoFillTriggerPercent = Status.AutoFillLevelPercent;

@@ -44,7 +44,7 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             this._activeErrorsId = 0x0100C001;
 
             this.LocalizedName = ThermalResources.Properties.Resources.PCA;
-            this.Online += (sender, z) => { this.RaisePropertyChanged("IsAvailable"); };
+            this.Online += (sender, args) => { this.RaisePropertyChanged("IsAvailable"); };
 
             instrument.AddStatusDefinition(this, new DSCPCAStatus());
 
@@ -133,10 +133,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                        
                         if (res.Result == InstrumentCommandResult.Success)
                         {
-                            var f = res.Response as DSCCmdPCAGetEnabledResponse;
-                            if (f != null)
+                            var response = res.Response as DSCCmdPCAGetEnabledResponse;
+                            if (response != null)
                             {
-                                this._isEnabled = f.IsEnabled;
+                                this._isEnabled = response.IsEnabled;
                             }
 
                             this.RaisePropertyChanged("IsEnabled");
@@ -147,10 +147,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         if (res.Result == InstrumentCommandResult.Success)
                         {
-                            var f = res.Response as DSCCmdPCAGetToggleShutterResponse;
-                            if (f != null)
+                            var response = res.Response as DSCCmdPCAGetToggleShutterResponse;
+                            if (response != null)
                             {
-                                this.IsShutterOpen = f.ShutterOpen;
+                                this.IsShutterOpen = response.ShutterOpen;
                             }
                         }
 
@@ -158,12 +158,12 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         if (res.Result == InstrumentCommandResult.Success)
                         {
-                            var f = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
-                            if (f != null)
+                            var response = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
+                            if (response != null)
                             {
-                                if (this._useThirdParty != f.UseThirdParty)
+                                if (this._useThirdParty != response.UseThirdParty)
                                 {
-                                    this._useThirdParty = f.UseThirdParty;
+                                    this._useThirdParty = response.UseThirdParty;
                                     this.RaisePropertyChanged("UseThirdPartyPCA");
                                 }
                             }
@@ -417,12 +417,12 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
             var res = this.Instrument.SendCommand(new DSCCmdPCAGetEnabledAction());
             if (res.Result == InstrumentCommandResult.Success)
             {
-                var f = res.Response as DSCCmdPCAGetEnabledResponse;
-                if (f != null)
+                var response = res.Response as DSCCmdPCAGetEnabledResponse;
+                if (response != null)
                 {
-                    if (this._isEnabled != f.IsEnabled)
+                    if (this._isEnabled != response.IsEnabled)
                     {
-                        this._isEnabled = f.IsEnabled;
+                        this._isEnabled = response.IsEnabled;
                         this.RaisePropertyChanged("IsEnabled");
                         this.RaisePropertyChanged("IsAvailable");
                     }
@@ -433,12 +433,12 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
             if (res.Result == InstrumentCommandResult.Success)
             {
-                var f = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
-                if (f != null)
+                var response = res.Response as DSCCmdPCAGetUseThirdPartyActionResponse;
+                if (response != null)
                 {
-                    if (this._useThirdParty != f.UseThirdParty)
+                    if (this._useThirdParty != response.UseThirdParty)
                     {
-                        this._useThirdParty = f.UseThirdParty;
+                        this._useThirdParty = response.UseThirdParty;
                         this.RaisePropertyChanged("UseThirdPartyPCA");
                     }
                 }
