@@ -85,6 +85,7 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
 
             Assert.Equal(new uint[] { 1, 9, 2, 3, 2, 9, 10 }, instrument.GetProcedureOfType(MercuryProcedureType.StandardCyclic, 500, -90).Select(s => s.Id));
             Assert.Equal(new[] { 76, 299 }, instrument.GetProcedureOfType(MercuryProcedureType.CalRevCp, 500, -90).SignalSection.Take(2));
+            Assert.Equal(OnOffEnum.ON, new DSCCellConditioningStandardProcedure(true, 75f, 120f, false).OfType<MercuryEvent1Segment>().First().OnOff);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace CalroVex.InstrumentMercuryDsc.ProcedureClasses.Standard
         public DSCCellConditioningStandardProcedure(bool event1, float equilTemp, float isoTime, bool isMultiSample)
             : base(isMultiSample)
         {
-            Add(new MercuryEvent1Segment() { OnOff = OnOffEnum.OFF });
+            Add(new MercuryEvent1Segment() { OnOff = event1 ? OnOffEnum.ON : OnOffEnum.OFF });
             Add(new MercuryEquilibrateSegment() { EquilibrateTemperature = equilTemp });
             Add(new MercuryIsothermalSegment() { IsothermTime = isoTime });
             Add(new MercuryEvent1Segment() { OnOff = OnOffEnum.ON });
