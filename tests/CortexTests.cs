@@ -152,6 +152,9 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             Assert.Equal(MercuryHeatFlowType.T4, device.Received.Last(c => c.Key == "DSCCmdSetHeatFlowTypeCommand").Values["HeatFlowType"]);
             cortex.HeatFlowType = MercuryHeatFlowType.T4P;
             Assert.Equal(MercuryHeatFlowType.T4, cortex.HeatFlowType);
+
+            RefuseTheFirstOfTwo(device, "DSCCmdSetHeatFlowTypeCommand", () => cortex.HeatFlowType = MercuryHeatFlowType.Q2, () => cortex.HeatFlowType = MercuryHeatFlowType.T1);
+            Assert.Equal(MercuryHeatFlowType.T1, cortex.HeatFlowType);
         }
 
         [Fact]

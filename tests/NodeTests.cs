@@ -79,6 +79,9 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
             fep.FirmwareRev = 13;
             Eventually(() => fep.StandbyTemperature == 45f, "standby reverted");
             Assert.Equal(12, fep.FirmwareRev);
+
+            RefuseTheFirstOfTwo(device, "DSCCmdSetFEPStandbyTemperatureCommand", () => fep.StandbyTemperature = 50f, () => fep.StandbyTemperature = 55f);
+            Assert.Equal(55f, fep.StandbyTemperature);
         }
 
         [Fact]

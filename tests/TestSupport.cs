@@ -2,9 +2,11 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using CalroVex.InstrumentMercuryDSC;
 using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.InstrumentSupportComms;
+using CalroVex.MercuryDeviceSupport;
 using Xunit;
 
 namespace CalroVex.InstrumentMercuryDsc.Tests
@@ -73,6 +75,21 @@ namespace CalroVex.InstrumentMercuryDsc.Tests
         public static int Count(DscDeviceStandIn device, string key)
         {
             return device.Received.Count(c => c.Key == key);
+        }
+
+        /// <summary>Makes both changes before either send runs; the device refuses the first send and accepts the second.</summary>
+        public static void RefuseTheFirstOfTwo(DscDeviceStandIn device, string key, Action first, Action second)
+        {
+            device.Fail(key, InstrumentCommandResult.Failed, 1);
+            var sends = new ConcurrentExclusiveSchedulerPair();
+            new TaskFactory(sends.ExclusiveScheduler).StartNew(() =>
+            {
+                first();
+                Task.Factory.StartNew(() => device.Fail(key, InstrumentCommandResult.Success, 0));
+                second();
+            }).Wait();
+            sends.Complete();
+            sends.Completion.Wait();
         }
     }
 }

@@ -301,7 +301,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
 
                         if (result.Result != InstrumentCommandResult.Success)
                         {
-                            _heatFlowType = previous;
+                            if (_heatFlowType == value)
+                            {
+                                _heatFlowType = previous;
+                            }
                             Instrument.Log.Debug("Heat flow failed to set: " + result.Result);
                             RaisePropertyChanged("HeatFlowType");
                         }
@@ -381,7 +384,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                         if (result.Result != InstrumentCommandResult.Success)
                         {
                             Instrument.Log.Debug("Failed to Set T1 Correction mode: " + result.Result);
-                            _t1CorrectionMode = previous;
+                            if (_t1CorrectionMode == value)
+                            {
+                                _t1CorrectionMode = previous;
+                            }
                             RaisePropertyChanged("T1CorrectionMode");
                         }
                     });
@@ -445,7 +451,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                         if (result.Result != InstrumentCommandResult.Success)
                         {
                             Instrument.Log.Debug("Failed to Set Pressure Gas Type Command: " + result.Result);
-                            _selectedPressureCellGasType = previous;
+                            if (_selectedPressureCellGasType == value)
+                            {
+                                _selectedPressureCellGasType = previous;
+                            }
                             RaisePropertyChanged("SelectedPressureCellGasType");
                         }
                     });

@@ -266,7 +266,10 @@ namespace CalroVex.InstrumentMercuryDsc.Nodes
                         var response = this.Instrument.SendCommand(command);
                         if (response.Result != InstrumentCommandResult.Success)
                         {
-                            this._standbyTemperature = previous;
+                            if (this._standbyTemperature == value)
+                            {
+                                this._standbyTemperature = previous;
+                            }
                             this.RaisePropertyChanged(nameof(this.StandbyTemperature));
                         }
                     });
